@@ -1,0 +1,65 @@
+using System;
+using System.Windows.Forms;
+using Flir.Atlas.Image;
+using System.IO;
+
+
+namespace Save2CSV
+{
+    static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+          //ImageFileName
+            string name = string.Empty;
+            name = args[0];
+          
+          //csvfile .JPG=>.csv
+            string csvname = string.Empty;
+            // Replace swaps every "JPG" in the name, not only the extension; a lowercase ".jpg"
+            // name is left unchanged, so the CSV would keep the photo's name.
+            csvname = name.Replace("JPG", "csv");
+          
+          //Start!
+            System.IO.File.WriteAllText(@".\lib\Exe\start.txt", "Start!");
+            
+
+
+            ThermalImageFile tFile = new ThermalImageFile(@".\InfraRedImages\" + name);
+            
+            // Paths are relative to the working directory, so the caller must start this tool from
+            // the folder that holds lib and InfraRedImages.
+            StreamWriter writetext3 = new StreamWriter(@".\lib\Thermal_CSV\"+csvname);    
+
+            //raw2temp
+            
+            double[,] Temperature = tFile.ImageProcessing.GetPixelsArray();
+
+            for (int h = 0; h < tFile.Height; h++)
+            {
+                string TemperatureRow = string.Empty;//create a variable for eaxh row
+
+                //start colum
+                for (int w = 0; w < tFile.Width; w++)
+                {
+                    int rawvalue = (int)Temperature[h, w];
+                    double temp = tFile.GetValueFromSignal(rawvalue);
+                    // Each value is followed by a comma, so every row ends with a trailing comma.
+                    TemperatureRow = TemperatureRow + temp.ToString("0.00") + ",";
+                }
+                writetext3.WriteLine(TemperatureRow);
+            }
+          
+            //close file
+            writetext3.Flush();
+            writetext3.Close();
+
+            tFile.Dispose();
+
+        // finish.txt is written only after the CSV is closed, so a caller seeing it can read the
+        // complete file.
+        System.IO.File.WriteAllText(@".\lib\Exe\finish.txt", "Finish!");
+        }
+    }
+}
