@@ -17,9 +17,7 @@ namespace Save2CSV
           
           //csvfile .JPG=>.csv
             string csvname = string.Empty;
-            // Replace swaps every "JPG" in the name, not only the extension; a lowercase ".jpg"
-            // name is left unchanged, so the CSV would keep the photo's name.
-            csvname = name.Replace("JPG", "csv");
+            csvname = Path.ChangeExtension(name, "csv");
           
           //Start!
             System.IO.File.WriteAllText(@".\lib\Exe\start.txt", "Start!");
