@@ -44,7 +44,7 @@ namespace Save2CSV
                     int rawvalue = (int)Temperature[h, w];
                     double temp = tFile.GetValueFromSignal(rawvalue);
                     // Each value is followed by a comma, so every row ends with a trailing comma.
-                    TemperatureRow = TemperatureRow + temp.ToString("0.00") + ",";
+                    TemperatureRow = TemperatureRow + FormattableString.Invariant($"{temp:0.00}") + ",";
                 }
                 writetext3.WriteLine(TemperatureRow);
             }
