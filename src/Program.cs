@@ -28,7 +28,7 @@ namespace Save2CSV
             
             // Paths are relative to the working directory, so the caller must start this tool from
             // the folder that holds lib and InfraRedImages.
-            StreamWriter writetext3 = new StreamWriter(@".\lib\Thermal_CSV\"+csvname);    
+            StreamWriter csvWriter = new StreamWriter(@".\lib\Thermal_CSV\"+csvname);    
 
             //raw2temp
             
@@ -46,12 +46,12 @@ namespace Save2CSV
                     // Each value is followed by a comma, so every row ends with a trailing comma.
                     TemperatureRow = TemperatureRow + FormattableString.Invariant($"{temp:0.00}") + ",";
                 }
-                writetext3.WriteLine(TemperatureRow);
+                csvWriter.WriteLine(TemperatureRow);
             }
           
             //close file
-            writetext3.Flush();
-            writetext3.Close();
+            csvWriter.Flush();
+            csvWriter.Close();
 
             tFile.Dispose();
 
