@@ -32,7 +32,7 @@ namespace Save2CSV
 
             //raw2temp
             
-            double[,] Temperature = tFile.ImageProcessing.GetPixelsArray();
+            double[,] Signals = tFile.ImageProcessing.GetPixelsArray();
 
             for (int h = 0; h < tFile.Height; h++)
             {
@@ -41,7 +41,7 @@ namespace Save2CSV
                 //start colum
                 for (int w = 0; w < tFile.Width; w++)
                 {
-                    int rawvalue = (int)Temperature[h, w];
+                    int rawvalue = (int)Signals[h, w];
                     double temp = tFile.GetValueFromSignal(rawvalue);
                     // Each value is followed by a comma, so every row ends with a trailing comma.
                     TemperatureRow = TemperatureRow + FormattableString.Invariant($"{temp:0.00}") + ",";
